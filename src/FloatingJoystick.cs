@@ -38,8 +38,8 @@ public class FloatingJoystick : Joystick
             UpdateCenter(joystickCenter + dirToTouch * (distToTouch - r));
         }
 
-        //Scales the direction to the touch by the radius
-        inputVector = (dirToTouch.magnitude > r) ? dirToTouch.normalized : dirToTouch / r;
+        //Scales the direction by the touch distance over the radius
+        inputVector = (distToTouch > r) ? dirToTouch : dirToTouch * (distToTouch / r);
         //Limits the visual representation of the joystick to be inside of the bounds of the radius
         ClampJoystick();
         //Sets the location of the joystick to the location of the touch, with radius taken into account

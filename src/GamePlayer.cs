@@ -197,9 +197,7 @@ public class GamePlayer : MonoBehaviour
             }
 
          
-            // The z test resets isEdge to false when z is in range, which overrides an x-edge hit
-            // set just above; isEdge only stays true if the z axis is also clamped or the x hit
-            // came first and z is clamped.
+            // The z test only sets isEdge, so an x-edge hit set just above is kept.
             if (lastPos.z< RoomMgr.Instance.evnMgr.rect.yMin)
             {
                 lastPos.z = RoomMgr.Instance.evnMgr.rect.yMin;
@@ -214,10 +212,6 @@ public class GamePlayer : MonoBehaviour
                 isEdge = true;
                 BoundsOut();
 
-            }
-            else
-            {
-                isEdge = false;
             }
 
 

@@ -208,6 +208,21 @@ public class PageStart : MonoBehaviour
         DataModel.Instance.curName = input.text;
         RoomMgr.Instance.Ready(0);
     }
+    /// <summary>
+    /// Unlocks the centred actor once enough reward videos are watched; otherwise shows one.
+    /// </summary>
+    public void OnBtn_Ads()
+    {
+        if (DataModel.Instance.WatchVideoCount(curSelected) >= DataModel.Instance.GetActorCfg(curSelected).ads)
+        {
+            DataModel.Instance.UnlockCar(curSelected);
+            scrollRectController.OnCenter(curSelected);
+            return;
+        }
+        Ads.OnAdsFinished = OnAdsFinish;
+        Ads.ShowAds(Ads.AdsType.rewardVideo);
+    }
+
     private void OnAdsFinish(Ads.AdsType _type, string argType = null, double argAmount = 0)
     {
         if (_type == Ads.AdsType.rewardVideo)

@@ -1,0 +1,7 @@
+/// <summary>
+/// Told by ScrollRectCenterProxy which item is centred.
+/// </summary>
+public interface IScrollRect
+{
+    void OnCenter(int index);
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from cleared settings, a fixed seed and the scene the host builds.
+/// </summary>
+public abstract class GameTest
+{
+    protected GameScene scene;
+
+    protected GameTest()
+    {
+        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "snowball-tests", "PlayerPrefs.json");
+        PlayerPrefs.DeleteAll();
+        UnityEngine.Random.InitState(7);
+    }
+
+    protected RoomMgr Room { get { return scene.Room; } }
+    protected GamePlayer Me { get { return Room.MyPlayer; } }
+    protected IEnumerable<GamePlayer> Bots { get { return Room.AllPlayers.Where(p => !p.isME); } }
+
+    protected GameScene Load()
+    {
+        return scene = GameScene.Load();
+    }
+
+    /// <summary>
+    /// From the start page to a running match, waiting out the spawn protection when asked.
+    /// </summary>
+    protected void StartMatch(bool pastProtection = false, string name = "Ann")
+    {
+        if (scene == null) Load();
+        scene.Type(name);
+        scene.Tap("start");
+        while (!Room.IsGameing) scene.Wait(GameScene.FrameTime);
+        if (pastProtection) scene.Wait(2.1f);
+    }
+
+    /// <summary>
+    /// What the devices did since the last call.
+    /// </summary>
+    protected List<string> Devices()
+    {
+        var entries = DeviceLog.Entries.ToList();
+        DeviceLog.Entries.Clear();
+        return entries;
+    }
+
+    protected static void Place(GamePlayer p, float x, float z)
+    {
+        p.transform.position = new Vector3(x, 0, z);
+    }
+}
