@@ -41,6 +41,18 @@ public abstract class GameTest
     }
 
     /// <summary>
+    /// Lets time pass with a fresh shield on my ball every half second, so no bot ends the match.
+    /// </summary>
+    protected void WaitAlive(float seconds)
+    {
+        for (; seconds > 0; seconds -= 0.5f)
+        {
+            Me.StartCoverEffect();
+            scene.Wait(System.Math.Min(0.5f, seconds));
+        }
+    }
+
+    /// <summary>
     /// What the devices did since the last call.
     /// </summary>
     protected List<string> Devices()
@@ -48,6 +60,15 @@ public abstract class GameTest
         var entries = DeviceLog.Entries.ToList();
         DeviceLog.Entries.Clear();
         return entries;
+    }
+
+    /// <summary>
+    /// Moves every bot but the kept one to a row along the south edge, out of the way.
+    /// </summary>
+    protected void ParkOthers(GamePlayer kept)
+    {
+        int i = 0;
+        foreach (var b in Bots.Where(b => b != kept)) Place(b, -27 + 6 * i++, -28);
     }
 
     protected static void Place(GamePlayer p, float x, float z)
