@@ -121,8 +121,15 @@ public class GameScene
         var scaler = canvasGo.AddComponent<CanvasScaler>();
         scaler.referenceResolution = new Vector2(720, 1280);
 
-        var roomGo = Make("RoomMgr", root);
-        Room = roomGo.AddComponent<RoomMgr>();
+        // The pages' scripts come before RoomMgr, so the saved audio setting is applied before
+        // RoomMgr.Start opens the start page and its music.
+        var pageStart = BuildPageStart();
+        var pageGaming = BuildPageGaming();
+        var pageGameOver = BuildPageGameOver();
+        Room = Make("RoomMgr", root).AddComponent<RoomMgr>();
+        Room.pageStart = pageStart;
+        Room.pageGaming = pageGaming;
+        Room.pageGameOver = pageGameOver;
         Room.playerColors = Enumerable.Range(0, 10).Select(i => new Color(i / 10f, 1 - i / 10f, 0.5f)).ToArray();
         Room.evnMgr = evn;
         Room.cameraFllow = follow;
@@ -133,9 +140,6 @@ public class GameScene
         Room.GameTimeLen = 90;
         Room.ItemMaxCount = 5;
         Room.ballPlayerTemplate = BuildPlayer(Make("Players", root).transform, scaler);
-        Room.pageStart = BuildPageStart();
-        Room.pageGaming = BuildPageGaming();
-        Room.pageGameOver = BuildPageGameOver();
     }
 
     void BuildAudio(Transform root)
@@ -373,7 +377,7 @@ public class GameScene
         page.MeRankColor = Color.yellow;
         page.OtherRankColor = Color.white;
         page.RequestStoreReviewGameTimesCount = 3;
-        MakeButton("home", "Home", page.root, Room.CloseRoom);
+        MakeButton("home", "Home", page.root, () => Room.CloseRoom());
         return page;
     }
 
@@ -456,7 +460,7 @@ public class GameScene
             .Where(l => l.position.x >= 0 && l.position.xMax <= Screen.width && l.position.y >= 0 && l.position.yMax <= Screen.height)
             .Select(l => string.Format(CultureInfo.InvariantCulture, "{0} ({1:F0}, {2:F0})", l.text, l.position.x + l.position.width / 2, l.position.y));
         w.WriteLine("name labels: " + string.Join(", ", labels));
-        foreach (var p in Room.AllPlayers)
+        foreach (var p in Room.AllPlayers.Where(p => Room.IsGameing || Room.isGameOver))
         {
             w.WriteLine(string.Format(CultureInfo.InvariantCulture, "ball {0}{1}: {2} score {3:F0} {4} item {5} kills {6}{7}{8}",
                 p.roleName, p.isME ? " (me)" : "", p.transform.position, p.score, p.isDead ? "dead" : "alive",
