@@ -14,7 +14,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get { return 0.02f; } }
     }
 
     public static class Screen
@@ -91,7 +91,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
         /// <summary>Draws nothing: there is no renderer.</summary>
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -145,7 +144,7 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save()
+        static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, OutQuad, OutQuart, OutBack }
+    public enum Ease { OutQuad, OutQuart, OutBack }
 
     public delegate void TweenCallback();
 
@@ -73,7 +73,6 @@ namespace DG.Tweening
             float r = 1 - k;
             switch (ease)
             {
-                case Ease.Linear: return k;
                 case Ease.OutQuart: return 1 - r * r * r * r;
                 case Ease.OutBack: return 1 + 2.70158f * -r * r * r + 1.70158f * r * r;
                 default: return 1 - r * r;

@@ -45,7 +45,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public Font font;
     }
 
     public class RawImage : Graphic
@@ -73,8 +72,9 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float value;
     }
+
+
 
     public class CanvasScaler : MonoBehaviour
     {
