@@ -36,11 +36,13 @@ public class JoystickExample
         canvas.SetParent(root.transform, false);
         e.Fixed = MakeJoystick<FixedJoystick>("Fixed Joystick", canvas, 200);
         e.Floating = MakeJoystick<FloatingJoystick>("Floating Joystick", canvas, 880);
-        e.Player3D = new GameObject("Player3D").AddComponent<Player3DExample>();
-        e.Player3D.transform.SetParent(root.transform, false);
+        var player3D = new GameObject("Player3D");
+        player3D.transform.SetParent(root.transform, false);
+        e.Player3D = player3D.AddComponent<Player3DExample>();
         e.Player3D.joystick = e.Fixed;
-        e.Player2D = new GameObject("Player2D").AddComponent<Player2DExample>();
-        e.Player2D.transform.SetParent(root.transform, false);
+        var player2D = new GameObject("Player2D");
+        player2D.transform.SetParent(root.transform, false);
+        e.Player2D = player2D.AddComponent<Player2DExample>();
         e.Player2D.joystick = e.Floating;
         root.SetActive(true);
         Engine.Step(GameScene.FrameTime);

@@ -220,8 +220,8 @@ namespace UnityEngine
         public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
 
         /// <summary>
-        /// A value between min and max.
+        /// Both ends are inclusive.
         /// </summary>
-        public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
+        public static float Range(float min, float max) { return min + (float)(random.Next(0x1000001) / (double)0x1000000) * (max - min); }
     }
 }
