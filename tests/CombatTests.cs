@@ -14,7 +14,7 @@ public class CombatTests : GameTest
 
     GamePlayer Touching(float myScore, float botScore)
     {
-        var bot = Bots.First();
+        var bot = Bots.First(b => !b.isDead);
         ParkOthers(bot);
         Me.score = myScore;
         bot.score = botScore;
@@ -31,7 +31,8 @@ public class CombatTests : GameTest
         Assert.All(Bots, b => Assert.True(b.aiControll.enabled));
         var headings = Bots.Select(b => b.moveVector2).ToList();
 
-        var bot = Bots.First();
+        var bot = Bots.First(b => !b.isDead);
+        ParkOthers(bot);
         bot.EatItem(0);
         Place(bot, 29.9f, 0);
         bot.SetDir(new Vector2(1, 0));
@@ -69,9 +70,13 @@ public class CombatTests : GameTest
     {
         StartMatch(true);
         var bot = Touching(50, 50.5f);
+        bot.SetDir(new Vector2(-1, 0));
+        scene.Stick(new Vector2(1, 0));
         FixedStep();
         Assert.False(bot.isDead || Me.isDead);
         Assert.False(Me.IsRolling);
+        Assert.False(bot.IsRolling);
+        scene.Stick(null);
         scene.Wait(1.1f);
         Assert.True(Vector3.Distance(Me.transform.position, bot.transform.position) > 2);
     }
@@ -80,7 +85,7 @@ public class CombatTests : GameTest
     public void TouchingARiderKillsItsPlayer()
     {
         StartMatch(true);
-        var bot = Bots.First();
+        var bot = Bots.First(b => !b.isDead);
         ParkOthers(bot);
         Me.score = 10;
         bot.score = 100;
@@ -104,27 +109,33 @@ public class CombatTests : GameTest
         scene.Wait(2.1f);
         bot = Touching(100, 10);
         bot.StartCoverEffect();
+        var kills = Me.killedNum;
         FixedStep();
         Assert.False(bot.isDead);
         Assert.False(bot.coverEffect.activeSelf);
         Assert.True(bot.coverBrokenEffect.activeSelf);
-        Assert.Equal(0u, Me.killedNum);
+        Assert.Equal(kills, Me.killedNum);
     }
 
     [Fact]
     public void PickupsFeedBallsAndGiveItemsForTheSkillButton()
     {
-        StartMatch(true);
-        scene.Wait(4);
-        Assert.InRange(Room.ballDieEffectShowing.Count(e => !e.NeedBack), 1, (int)Room.ItemMaxCount);
-
+        StartMatch();
         Me.score = 3000;
+        scene.Wait(6);
+        var points = Enumerable.Range(0, Room.itemPosList.childCount).Select(i => Room.itemPosList.GetChild(i).position).ToList();
+        int onPoints = Room.ballDieEffectShowing.Count(e => !e.NeedBack && points.Any(p => Vector3.Distance(p, e.transform.position) < 0.01f));
+        Assert.InRange(onPoints, 1, (int)Room.ItemMaxCount);
+
+        ParkOthers(null);
+        Place(Me, 0, -20);
         Me.items.Clear();
+        float score = Me.score;
         Devices();
-        Room.AddBallDieEffect(Me.transform.position);
+        Room.AddBallDieEffect(Me.snowball.transform.position);
         FixedStep();
         FixedStep();
-        Assert.Equal(3020, Me.score, 0);
+        Assert.Equal(score + 20, Me.score, 0);
         Assert.True(Me.eatSnowEffect.activeSelf);
         Assert.Single(Me.items);
         Assert.Equal(new[] { "sound eatSnowMan", "sound eatItem" }, Devices().Where(d => d.StartsWith("sound eat")));
@@ -132,7 +143,7 @@ public class CombatTests : GameTest
         Assert.True(Room.pageGaming.itemIcons[item].activeSelf);
         Assert.False(Room.pageGaming.itemIcons[1 - item].activeSelf);
 
-        Room.AddBallDieEffect(Me.transform.position);
+        Room.AddBallDieEffect(Me.snowball.transform.position);
         FixedStep();
         Assert.Equal(new[] { item }, Me.items);
 

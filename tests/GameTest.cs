@@ -29,7 +29,7 @@ public abstract class GameTest
     }
 
     /// <summary>
-    /// From the start page to a running match, waiting out the spawn protection when asked.
+    /// From the start page to a running match, waiting out the spawn protection (shielded) when asked.
     /// </summary>
     protected void StartMatch(bool pastProtection = false, string name = "Ann")
     {
@@ -37,7 +37,9 @@ public abstract class GameTest
         scene.Type(name);
         scene.Tap("start");
         while (!Room.IsGameing) scene.Wait(GameScene.FrameTime);
-        if (pastProtection) scene.Wait(2.1f);
+        if (!pastProtection) return;
+        WaitAlive(2.1f);
+        while (Me.IsProtected) WaitAlive(0.1f);
     }
 
     /// <summary>
@@ -63,7 +65,7 @@ public abstract class GameTest
     }
 
     /// <summary>
-    /// Moves every bot but the kept one to a row along the south edge, out of the way.
+    /// Moves every bot but the kept one (if any) to a row along the south edge, out of the way.
     /// </summary>
     protected void ParkOthers(GamePlayer kept)
     {
@@ -71,8 +73,12 @@ public abstract class GameTest
         foreach (var b in Bots.Where(b => b != kept)) Place(b, -27 + 6 * i++, -28);
     }
 
+    /// <summary>
+    /// Finishes a bounce first, so its tween does not carry the ball back.
+    /// </summary>
     protected static void Place(GamePlayer p, float x, float z)
     {
+        DG.Tweening.ShortcutExtensions.DOComplete(p.transform);
         p.transform.position = new Vector3(x, 0, z);
     }
 }

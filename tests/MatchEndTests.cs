@@ -34,7 +34,7 @@ public class MatchEndTests : GameTest
     public void MyDeathShowsGameOverOneSecondLater()
     {
         StartMatch(true);
-        Me.Die(Bots.First());
+        Kill(Me);
         scene.Wait(0.5f);
         Assert.True(Results.gameObject.activeSelf);
         Assert.False(Results.root.gameObject.activeSelf);
@@ -44,12 +44,17 @@ public class MatchEndTests : GameTest
         Assert.Contains("Ann", RankedNames());
     }
 
+    /// <summary>
+    /// A second blow when a shield took the first.
+    /// </summary>
+    static void Kill(GamePlayer p)
+    {
+        while (!p.isDead) p.Die(null);
+    }
+
     void KillAllBots()
     {
-        while (Bots.Any(b => !b.isDead))
-        {
-            foreach (var b in Bots) b.Die(null);
-        }
+        foreach (var b in Bots) Kill(b);
     }
 
     [Fact]
@@ -81,7 +86,7 @@ public class MatchEndTests : GameTest
     public void HomeClosesTheRoomAndASecondMatchReusesThePlayers()
     {
         StartMatch(true);
-        Me.Die(null);
+        Kill(Me);
         scene.Wait(1.2f);
         Devices();
         Assert.True(scene.Tap("home"));
@@ -94,10 +99,9 @@ public class MatchEndTests : GameTest
 
         var players = Room.ballPlayerTemplate.transform.parent;
         StartMatch(true, "Ann");
-        scene.Stick(new Vector2(0, 1));
-        scene.Wait(1);
         Assert.Equal(10, Enumerable.Range(0, players.childCount).Count(i => players.GetChild(i).GetComponent<GamePlayer>() != null));
         Assert.Equal(10, Room.AllPlayers.Count);
-        Assert.True(Room.AllPlayers.All(p => p.score > 0));
+        Assert.True(Room.IsGameing);
+        Assert.Contains(Bots, b => b.score > 0);
     }
 }

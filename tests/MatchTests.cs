@@ -52,12 +52,13 @@ public class MatchTests : GameTest
     public void StickSteersAndGrowsMyBall()
     {
         StartMatch(true);
-        Place(Me, 0, 0);
+        ParkOthers(null);
+        Place(Me, 0, -20);
         var size = Me.snowball.GetSize();
         scene.Stick(new Vector2(1, 0));
         scene.Wait(1);
         Assert.InRange(Me.transform.position.x, 7, 9);
-        Assert.InRange(Me.transform.position.z, -0.1f, 0.1f);
+        Assert.InRange(Me.transform.position.z, -20.1f, -19.9f);
         Assert.InRange(Me.score, 7, 9);
         Assert.True(Me.snowball.GetSize() > size);
 
