@@ -40,6 +40,9 @@ public class LibraryTests : GameTest
         Assert.Equal(4, example.Player3D.transform.position.z, 1);
         Assert.Equal(0, example.Player3D.transform.position.y, 3);
 
+        example.Stick(example.Fixed, new Vector2(3, 4));
+        Assert.Equal(new Vector2(0.6f, 0.8f), example.Fixed.Direction);
+
         example.Stick(example.Floating, null);
         example.Stick(example.Fixed, null);
         example.Command("wait 1");
