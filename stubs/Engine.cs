@@ -324,7 +324,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) continue;
                     if (!engineType && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || typeof(Delegate).IsAssignableFrom(f.FieldType))) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
