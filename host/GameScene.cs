@@ -58,9 +58,9 @@ public class GameScene
         return t;
     }
 
-    Button MakeButton(string tapName, string name, Transform parent, UnityAction onClick, bool active = true)
+    Button MakeButton(string tapName, string name, Transform parent, UnityAction onClick)
     {
-        var b = MakeUI(name, parent, 0, 0, active).AddComponent<Button>();
+        var b = MakeUI(name, parent).AddComponent<Button>();
         b.onClick.AddListener(onClick);
         Buttons[tapName] = b;
         return b;
@@ -71,12 +71,10 @@ public class GameScene
         return new T { name = name };
     }
 
-    static Collider AddCollider(GameObject go, float radius, string tag)
+    static void AddCollider(GameObject go, float radius, string tag)
     {
         go.tag = tag;
-        var c = go.AddComponent<Collider>();
-        c.radius = radius;
-        return c;
+        go.AddComponent<Collider>().radius = radius;
     }
 
     void Build()
