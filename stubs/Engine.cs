@@ -140,7 +140,7 @@ namespace UnityEngine
         {
             foreach (var b in unstarted.ToArray())
             {
-                if (b.started || !b.awoken || !b.isActiveAndEnabled) continue;
+                if (!b.awoken || !b.isActiveAndEnabled) continue;
                 b.started = true;
                 unstarted.Remove(b);
                 Send(b, "Start");
