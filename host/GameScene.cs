@@ -381,6 +381,14 @@ public class GameScene
 
     public void Wait(float seconds)
     {
+        Run(seconds);
+    }
+
+    /// <summary>
+    /// Lets seconds of game time pass, at least one frame.
+    /// </summary>
+    public static void Run(float seconds)
+    {
         int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
         for (int i = 0; i < frames; i++)
         {

@@ -73,8 +73,7 @@ public class JoystickExample
         switch (words[0])
         {
             case "wait":
-                int frames = Math.Max(1, (int)Math.Round(float.Parse(words[1], inv) / GameScene.FrameTime));
-                for (int i = 0; i < frames; i++) Engine.Step(GameScene.FrameTime);
+                GameScene.Run(float.Parse(words[1], inv));
                 return "";
             case "stick":
                 Joystick joystick = words.Length > 1 && words[1] == "floating" ? Floating : Fixed;
