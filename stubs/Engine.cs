@@ -151,7 +151,7 @@ namespace UnityEngine
         {
             foreach (var b in behaviours.ToArray())
             {
-                if (b.started && b.isActiveAndEnabled && Find(b.GetType(), name, 0) != null) Send(b, name);
+                if (b.started && b.isActiveAndEnabled) Send(b, name);
             }
         }
 
