@@ -232,6 +232,7 @@ public class PageStart : MonoBehaviour
             if (argType != null)
             {
                 DataModel.Instance.WatchVideo(curSelected); 
+                Invoke("UpdateUI",0.1f);
             }
             else //skip
             {

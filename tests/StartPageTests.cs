@@ -97,8 +97,11 @@ public class StartPageTests : GameTest
 
         Ads.GrantReward("video", 1);
         scene.Tap("ads");
+        scene.Wait(0.2f);
         Assert.Equal(1, DataModel.Instance.WatchVideoCount(1));
         Assert.False(DataModel.Instance.isCarUnlock(1));
+        Assert.Equal("1", Page.btn_ads_curNum_text.text);
+        Assert.Equal(Page.canUnlockColor, Page.btn_ads_curNum_text.color);
         Devices();
 
         scene.Tap("ads");
