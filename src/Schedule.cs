@@ -1,13 +1,15 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The item list is static, so each extra Schedule in a scene updates every item once more per
-/// frame.
+/// frame. It holds the items weakly, so an item its owner drops is freed, and its finalizer,
+/// which runs on another thread, unregisters it under the lock.
 /// </summary>
 public class Schedule: MonoBehaviour
 {
-    static List<ScheduleItemBase> list = new List<ScheduleItemBase>();
+    static List<WeakReference<ScheduleItemBase>> list = new List<WeakReference<ScheduleItemBase>>();
 
     void Start()
     {
@@ -19,20 +21,24 @@ public class Schedule: MonoBehaviour
     {
         // Items must not register or unregister inside Update; changing the list during foreach
         // throws.
-        foreach (var item in list)
+        lock (list)
         {
-            item.Update(Time.deltaTime);
+            foreach (var item in list)
+            {
+                if (item.TryGetTarget(out var target)) target.Update(Time.deltaTime);
+            }
         }
     }
 
     public static void Register(ScheduleItemBase item)
     {
         if (item == null) { return; }
-        list.Add(item);
+        lock (list) list.Add(new WeakReference<ScheduleItemBase>(item));
     }
     public static void UnRegister(ScheduleItemBase item)
     {
         if (item == null) { return; }
-        list.Remove(item);
+        // A freed item's reference is already empty when its finalizer calls this.
+        lock (list) list.RemoveAll(w => !w.TryGetTarget(out var target) || target == item);
     }
 }

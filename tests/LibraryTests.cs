@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using ArabicSupport;
 using UnityEngine;
 using Xunit;
@@ -62,10 +63,20 @@ public class LibraryTests : GameTest
         }
     }
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static WeakReference DroppedCounter()
+    {
+        return new WeakReference(new Counter());
+    }
+
     [Fact]
     public void TheGameSceneUpdatesScheduleItemsEachFrame()
     {
         var counter = new Counter();
+        var dropped = DroppedCounter();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        Assert.False(dropped.IsAlive);
         Load();
         Assert.Equal(30, counter.calls);
         Assert.Equal(0.5f, counter.time, 3);
