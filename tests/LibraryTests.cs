@@ -17,6 +17,7 @@ public class LibraryTests : GameTest
         Assert.Equal("123 abc \uFEA9\uFEAA\uFECB", ArabicFixer.Fix("\u0639\u062F\u062F 123 abc", false, false));
         Assert.Equal("\u0661\u0662\u0663", ArabicFixer.Fix("123"));
         Assert.Equal("Hello  " + SalamFixed + "World ", ArabicFixer.Fix("Hello " + Salam + " World", false));
+        Assert.Equal(" Hello   " + SalamFixed + " ", ArabicFixer.Fix(" Hello  " + Salam + " ", false));
         Assert.Equal(SalamFixed + Environment.NewLine + SalamFixed, ArabicFixer.Fix(Salam + "\n" + Salam));
     }
 

@@ -28,8 +28,8 @@ namespace ArabicSupport
 				for (int i = 0; i < array2.Length; i++) {
 					string str2 = array2 [i];
 					// A word whose middle character is a letter with case is kept as is; runs of
-					// other words are fixed in a block. An empty word throws on indexing.
-					if (char.IsLower (str2.ToLower () [(int)(str2.Length / 2)])) {
+					// other words, and the empty words that extra spaces leave, are fixed in a block.
+					if (str2.Length > 0 && char.IsLower (str2.ToLower () [(int)(str2.Length / 2)])) {
 						text = string.Concat (new object[] {
 						text,
 						ArabicFixer.Fix (text2),
