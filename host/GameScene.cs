@@ -115,6 +115,7 @@ public class GameScene
         var crownEffect = Make("CrownEffect", root, false);
 
         var canvasGo = MakeUI("Canvas", root);
+        canvasGo.AddComponent<Canvas>();
         canvas = canvasGo.transform;
         var scaler = canvasGo.AddComponent<CanvasScaler>();
         scaler.referenceResolution = new Vector2(720, 1280);

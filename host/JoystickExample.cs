@@ -32,7 +32,7 @@ public class JoystickExample
         var e = new JoystickExample();
         var root = new GameObject("Scene");
         root.SetActive(false);
-        var canvas = new GameObject("Canvas", typeof(RectTransform)).transform;
+        var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform;
         canvas.SetParent(root.transform, false);
         e.Fixed = MakeJoystick<FixedJoystick>("Fixed Joystick", canvas, 200);
         e.Floating = MakeJoystick<FloatingJoystick>("Floating Joystick", canvas, 880);

@@ -8,10 +8,14 @@ public class FixedJoystick : Joystick
 {
     //The original position of the stick assuming that the joystick is completely fixed
     Vector2 joystickPosition = Vector2.zero; 
-    private Camera cam = new Camera();
+    private Camera cam;
 
     void Start()
     {
+        //The camera that renders the canvas; an overlay canvas has none, as its world positions
+        //are screen positions
+        Canvas canvas = GetComponentInParent<Canvas>();
+        cam = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
         //Sets the joystickPosition to the position of the joystick converted into screen coordinates
         joystickPosition = RectTransformUtility.WorldToScreenPoint(cam, background.position);
     }

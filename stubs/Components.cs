@@ -243,6 +243,14 @@ namespace UnityEngine
         public float alpha = 1;
     }
 
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+    }
+
     public class RectOffset
     {
         public int left, right, top, bottom;

@@ -108,6 +108,19 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
+        /// <summary>
+        /// The first T on this object or one of its parents.
+        /// </summary>
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var found = t.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default(T);
+        }
+
         public bool CompareTag(string tag)
         {
             return _gameObject.tag == tag;

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using ArabicSupport;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class LibraryTests : GameTest
@@ -50,6 +51,18 @@ public class LibraryTests : GameTest
         example.Command("wait 1");
         Assert.Equal(8, example.Player2D.transform.position.x, 1);
         Assert.Equal(4, example.Player3D.transform.position.z, 1);
+
+        var camera = new GameObject("Camera").AddComponent<Camera>();
+        var canvas = new GameObject("CameraCanvas", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+        canvas.renderMode = RenderMode.ScreenSpaceCamera;
+        canvas.worldCamera = camera;
+        var onCamera = UnityEngine.Object.Instantiate(example.Fixed);
+        onCamera.transform.SetParent(canvas.transform, false);
+        onCamera.background.position = new Vector3(0, 0, 10);
+        example.Command("wait 0.1");
+        var touch = new Vector2(Screen.width / 2 + 50, Screen.height / 2);
+        onCamera.OnPointerDown(new PointerEventData { position = touch });
+        Assert.Equal(new Vector2(0.5f, 0), onCamera.Direction);
     }
 
     class Counter : ScheduleItemBase
