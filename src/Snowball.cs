@@ -131,7 +131,7 @@ public class Snowball : MonoBehaviour
         
         sh.radius = size;
 
-        upt = 1;
+        upt = 2;
     }
 
     void OnTriggerEnter(Collider other)
