@@ -225,10 +225,10 @@ public class GamePlayer : MonoBehaviour
                 score += Vector3.Distance(newPos,Vector3.zero);
             }
 
-            // Turning slows as score grows: at score 1000, 5 - 1000 * 0.002 = 3. Once angleSpeed
-            // reaches angleSpeedMin the update stops, so it is never pushed further below.
+            // Turning slows as score grows: at score 1000, 5 - 1000 * 0.002 = 3. It is clamped at
+            // angleSpeedMin, and once there the update stops.
             if(angleSpeed>angleSpeedMin)
-            angleSpeed = angleSpeedMax - score * 0.002f;
+            angleSpeed = Mathf.Max(angleSpeedMin, angleSpeedMax - score * 0.002f);
         }
 
 
@@ -251,6 +251,7 @@ public class GamePlayer : MonoBehaviour
         score = 0;
         speedEffect.SetActive(false);
         coverEffect.SetActive(false);
+        coverBrokenEffect.SetActive(false);
         snowball.Reset();
         speedOffset = 1;
 
