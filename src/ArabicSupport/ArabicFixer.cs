@@ -54,9 +54,9 @@ namespace ArabicSupport
 			// not set them.
 			ArabicFixerTool.showTashkeel = showTashkeel;
 			ArabicFixerTool.useHinduNumbers = useHinduNumbers;
-			// Normalizes "\n" to the platform newline so each line is shaped separately.
+			// Normalizes "\r\n" and "\n" to the platform newline so each line is shaped separately.
 			if (str.Contains ("\n")) {
-				str = str.Replace ("\n", Environment.NewLine);
+				str = str.Replace ("\r\n", "\n").Replace ("\n", Environment.NewLine);
 			}
 			if (str.Contains (Environment.NewLine)) {
 				string[] array = str.Split (new string[] {
