@@ -68,11 +68,11 @@ namespace UnityEngine
     public static class RectTransformUtility
     {
         /// <summary>
-        /// A camera without an object stands for an overlay canvas, where world is screen.
+        /// No camera stands for an overlay canvas, where world is screen.
         /// </summary>
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
         {
-            return cam == null || cam.gameObject == null ? worldPoint : cam.WorldToScreenPoint(worldPoint);
+            return cam == null ? worldPoint : cam.WorldToScreenPoint(worldPoint);
         }
     }
 
