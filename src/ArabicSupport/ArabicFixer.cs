@@ -16,33 +16,24 @@ namespace ArabicSupport
 		
 		public static string Fix (string str, bool rtl)
 		{
-			if (rtl == true) {
+			if (rtl) {
 				return ArabicFixer.Fix (str);
 			} else {
-				string[] array = str.Split (new char[] {
-				' '
-			});
+				string[] words = str.Split (' ');
 				string text = string.Empty;
-				string text2 = string.Empty;
-				string[] array2 = array;
-				for (int i = 0; i < array2.Length; i++) {
-					string str2 = array2 [i];
+				string block = string.Empty;
+				foreach (string word in words) {
 					// A word whose middle character is a letter with case is kept as is; runs of
 					// other words, and the empty words that extra spaces leave, are fixed in a block.
-					if (str2.Length > 0 && char.IsLower (str2.ToLower () [(int)(str2.Length / 2)])) {
-						text = string.Concat (new object[] {
-						text,
-						ArabicFixer.Fix (text2),
-						str2,
-						" "
-					});
-						text2 = string.Empty;
+					if (word.Length > 0 && char.IsLower (word.ToLower () [word.Length / 2])) {
+						text = text + ArabicFixer.Fix (block) + word + " ";
+						block = string.Empty;
 					} else {
-						text2 = text2 + str2 + " ";
+						block = block + word + " ";
 					}
 				}
-				if (text2 != string.Empty) {
-					text += ArabicFixer.Fix (text2);
+				if (block != string.Empty) {
+					text += ArabicFixer.Fix (block);
 				}
 				return text;
 			}
@@ -59,19 +50,19 @@ namespace ArabicSupport
 				str = str.Replace ("\r\n", "\n").Replace ("\n", Environment.NewLine);
 			}
 			if (str.Contains (Environment.NewLine)) {
-				string[] array = str.Split (new string[] {
+				string[] lines = str.Split (new string[] {
 				Environment.NewLine
 			}, StringSplitOptions.None);
-				if (array.Length == 0) {
+				if (lines.Length == 0) {
 					return ArabicFixerTool.FixLine (str);
 				}
-				if (array.Length == 1) {
+				if (lines.Length == 1) {
 					return ArabicFixerTool.FixLine (str);
 				}
-				string text = ArabicFixerTool.FixLine (array [0]);
-				if (array.Length > 1) {
-					for (int i = 1; i < array.Length; i++) {
-						text = text + Environment.NewLine + ArabicFixerTool.FixLine (array [i]);
+				string text = ArabicFixerTool.FixLine (lines [0]);
+				if (lines.Length > 1) {
+					for (int i = 1; i < lines.Length; i++) {
+						text = text + Environment.NewLine + ArabicFixerTool.FixLine (lines [i]);
 					}
 				}
 				return text;
