@@ -297,14 +297,14 @@ public class GamePlayer : MonoBehaviour
         Invoke("HideSpeedEffect", ItemEffectTime);
     }
 
-    void ShowConverHitBrokenEffect()
+    void ShowCoverHitBrokenEffect()
     {
-        CancelInvoke("HideConverHitBrokenEffect");
+        CancelInvoke("HideCoverHitBrokenEffect");
         coverBrokenEffect.SetActive(true);
-        Invoke("HideConverHitBrokenEffect", 2);
+        Invoke("HideCoverHitBrokenEffect", 2);
     }
 
-    void HideConverHitBrokenEffect()
+    void HideCoverHitBrokenEffect()
     {
         coverBrokenEffect.SetActive(false);
     }
@@ -459,7 +459,7 @@ public class GamePlayer : MonoBehaviour
             // HideCoverEffect also decrements lifeEx, so this path lowers it by two and leaves it
             // at -1.
             HideCoverEffect();
-            ShowConverHitBrokenEffect();
+            ShowCoverHitBrokenEffect();
             return;
         }
       
@@ -489,7 +489,7 @@ public class GamePlayer : MonoBehaviour
         HideCoverEffect();
         HideSpeedEffect();
 
-        HideConverHitBrokenEffect();
+        HideCoverHitBrokenEffect();
 
         gameObject.SetActive(false);
 
@@ -533,14 +533,14 @@ public class GamePlayer : MonoBehaviour
     {
         if (IsProtected)
             return;
-        GamePlayer gameplayer1 = other.GetComponent<SnowballPeople>().gamePlayer;
-        if (gameplayer1.IsProtected)
+        GamePlayer gamePlayer = other.GetComponent<SnowballPeople>().gamePlayer;
+        if (gamePlayer.IsProtected)
             return;
         // A ball touching its own rider is ignored.
-        if (gameplayer1 == this)
+        if (gamePlayer == this)
             return;
 
-        gameplayer1.Die(this);
+        gamePlayer.Die(this);
     }
 
     public void SetNumberFirst()
@@ -655,8 +655,6 @@ public class GamePlayer : MonoBehaviour
             e.SetActive(false);
         }
     }
-
-    float noamrlDst;
 
     /// <summary>
     /// Reentry is blocked while a bounce is running, so repeated trigger hits do not stack tweens.
