@@ -24,7 +24,7 @@ public class RoomMgr : MonoBehaviour
     public GameObject crownEffect;
 
     /// <summary>
-    /// Pool of inactive effects; GetBallDieEffect takes from the front and BackBallDieEffectr adds
+    /// Pool of inactive effects; GetBallDieEffect takes from the front and BackBallDieEffect adds
     /// to the back.
     /// </summary>
     private List<DieEffect> ballDieEffectCache = new List<DieEffect>();
@@ -219,12 +219,12 @@ public class RoomMgr : MonoBehaviour
             return;
         }
 
-        // Walks backwards because BackBallDieEffectr removes the item from this list.
+        // Walks backwards because BackBallDieEffect removes the item from this list.
         for (int i = ballDieEffectShowing.Count - 1; i >= 0; i--)
         {
             if (ballDieEffectShowing[i].NeedBack)
             {
-                BackBallDieEffectr(ballDieEffectShowing[i]);
+                BackBallDieEffect(ballDieEffectShowing[i]);
             }
         }
 
@@ -261,15 +261,15 @@ public class RoomMgr : MonoBehaviour
     /// </summary>
     int ShowingItemsCount()
     {
-        int num = 0;
+        int count = 0;
         foreach (var effect in ballDieEffectShowing)
         {
             if (!effect.NeedBack)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
     void GameInit()
     {
@@ -279,7 +279,7 @@ public class RoomMgr : MonoBehaviour
         // The scene templates go into the pools, so the first CreatePlayer and GetBallDieEffect
         // reuse them before cloning.
         BackPlayer(ballPlayerTemplate);
-        BackBallDieEffectr(ballDieEffect);
+        BackBallDieEffect(ballDieEffect);
         players.Clear();
     }
     void Reset() { players.Clear(); }
@@ -338,12 +338,12 @@ public class RoomMgr : MonoBehaviour
     }
     public DieEffect AddBallDieEffect(Vector3 pos)
     {
-        var item1 = GetBallDieEffect();
-        ballDieEffectShowing.Add(item1);
-        item1.SetPos(pos);
-        item1.SetSize(1f);
-        item1.gameObject.SetActive(true);
-        return item1;
+        var effect = GetBallDieEffect();
+        ballDieEffectShowing.Add(effect);
+        effect.SetPos(pos);
+        effect.SetSize(1f);
+        effect.gameObject.SetActive(true);
+        return effect;
     }
     DieEffect GetBallDieEffect()
     {
@@ -363,7 +363,7 @@ public class RoomMgr : MonoBehaviour
         snowballDieEffect.gameObject.SetActive(false);
         return snowballDieEffect;
     }
-    public void BackBallDieEffectr(DieEffect effect)
+    public void BackBallDieEffect(DieEffect effect)
     {
         ballDieEffectShowing.Remove(effect);
         effect.gameObject.SetActive(false);
@@ -375,7 +375,7 @@ public class RoomMgr : MonoBehaviour
         // Backwards for the same reason as in UpdateDieEffect.
         for (int i = ballDieEffectShowing.Count - 1; i >= 0; i--)
         {
-            BackBallDieEffectr(ballDieEffectShowing[i]);
+            BackBallDieEffect(ballDieEffectShowing[i]);
         }
 
         nextUpdateDieEffect = 0;
@@ -411,14 +411,14 @@ public class RoomMgr : MonoBehaviour
         for (int i = 2; i <= 10; i++)
         {
             //添加机器人
-            var person1 = CreatePlayer();
-            person1.id = (uint)i;
-            person1.isME = false;
-            person1.isAI = true;
+            var bot = CreatePlayer();
+            bot.id = (uint)i;
+            bot.isME = false;
+            bot.isAI = true;
             var randomIndex = Random.Range(0, allRandomUsersIndex.Count);
-            person1.roleName = allRandomUsers[allRandomUsersIndex[randomIndex]].name;
+            bot.roleName = allRandomUsers[allRandomUsersIndex[randomIndex]].name;
             allRandomUsersIndex.RemoveAt(randomIndex);
-            AddPlayer(person1);
+            AddPlayer(bot);
         }
     }
 
