@@ -97,12 +97,12 @@ public class PageGameOver : MonoBehaviour
             // Forces a final sort so the table matches the end scores. RankList needs at least as
             // many rows as there are players.
             RoomMgr.Instance.UpdateRank(0f, true);
-            var array = RoomMgr.Instance.AllPlayers;
-            for (int i = 0; i < array.Count; i++)
+            var players = RoomMgr.Instance.AllPlayers;
+            for (int i = 0; i < players.Count; i++)
             {
-                names[i].text = array[i].roleName;
-                scores[i].text = string.Format("{0}", (int)array[i].score);
-                if (array[i].isME)
+                names[i].text = players[i].roleName;
+                scores[i].text = string.Format("{0}", (int)players[i].score);
+                if (players[i].isME)
                 {
                     bgs[i].color = MeRankColor;
                 }

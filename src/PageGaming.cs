@@ -146,7 +146,7 @@ public class PageGaming : MonoBehaviour
         killed.text = "x" + RoomMgr.Instance.MyPlayer.killedNum;
     }
 
-    void ShowReadtyNode()
+    void ShowReadyNode()
     {
         readyNode.SetActive(true);
         startLeftVal = -1;
@@ -172,10 +172,10 @@ public class PageGaming : MonoBehaviour
             Ads.ShowAds(Ads.AdsType.banner);
             return;
         }
-        int _n = (int)(Mathf.Floor(t) + 1);
-        if (startLeftVal != _n)
+        int leftVal = (int)(Mathf.Floor(t) + 1);
+        if (startLeftVal != leftVal)
         {
-            startLeftVal = _n;
+            startLeftVal = leftVal;
             AudioMgr.Instance.PlayTimeClock();
         }
         readyText.text = startLeftVal + "";
@@ -206,7 +206,7 @@ public class PageGaming : MonoBehaviour
         {
             cutTimeFinishList[i] = false;
         }
-        ShowReadtyNode();
+        ShowReadyNode();
 
         AudioMgr.Instance.PlayBgm();
     }
@@ -219,18 +219,18 @@ public class PageGaming : MonoBehaviour
     }
     void UpdateRank()
     {
-        var array = RoomMgr.Instance.AllPlayers;
+        var players = RoomMgr.Instance.AllPlayers;
         // Reads the first three entries as they stand, so at least three players are needed.
         for (int i = 0; i < 3; i++)
         {
-            names[i].text = array[i].roleName;
-            if (string.IsNullOrEmpty(array[i].roleName))
+            names[i].text = players[i].roleName;
+            if (string.IsNullOrEmpty(players[i].roleName))
             {
                 scores[i].text = string.Empty;
             }
             else
             {
-                scores[i].text = string.Format("{0}", (int)array[i].score);
+                scores[i].text = string.Format("{0}", (int)players[i].score);
             }
             if (RoomMgr.Instance.MyPlayer.rankIdx == i + 1)
             {
@@ -259,9 +259,9 @@ public class PageGaming : MonoBehaviour
             meScoreText.text = string.Format("{0}", (int)RoomMgr.Instance.MyPlayer.score);
         }
 
-        for (int i = 0; i < array.Count; i++)
+        for (int i = 0; i < players.Count; i++)
         {
-            var p = array[i];
+            var p = players[i];
             if (p.isDead)
             {
                 playerArrowRoots[i].SetActive(false);

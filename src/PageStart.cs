@@ -61,10 +61,10 @@ public class PageStart : MonoBehaviour
         // proportion_y is always 1, so the larger of the two is at least 1. Example: a 1080x1920
         // background on a 1080x2400 screen gives 0.8 and 1.25, so the scale is 1.25.
         float size_x = bk.sizeDelta.x / bk.sizeDelta.y;
-        float screenRatio = (float)Screen.width / (float)Screen.height;
+        float screenRatio = (float)Screen.width / Screen.height;
         float proportion_x = screenRatio / size_x;
         float size_y = bk.sizeDelta.y / bk.sizeDelta.x;
-        float screenRatio_y = (float)Screen.height / (float)Screen.width;
+        float screenRatio_y = (float)Screen.height / Screen.width;
         float proportion_y = screenRatio_y / size_y;
         float proportion = proportion_x > proportion_y ? proportion_x : proportion_y;
         bk.localScale = Vector3.one * proportion;
@@ -138,7 +138,6 @@ public class PageStart : MonoBehaviour
 
     private void UpdateUI()
     {
-        var coin = DataModel.Instance.GetActorCfg(curSelected).coin;
         if (DataModel.Instance.isCarUnlock(curSelected))
         {
             lastSelectedUnlocked = curSelected;
@@ -179,9 +178,9 @@ public class PageStart : MonoBehaviour
 
     public void ShowTalk()
     {
-        var ActorCfg = DataModel.Instance.GetActorCfg(curSelected);
-        talkerName.text = ActorCfg.name;
-        talkText.text = ActorCfg.talk;
+        var actorCfg = DataModel.Instance.GetActorCfg(curSelected);
+        talkerName.text = actorCfg.name;
+        talkText.text = actorCfg.talk;
         talkImage.SetActive(true);
         btn_openTalk.SetActive(false);
         btn_closeTalk.SetActive(true);
