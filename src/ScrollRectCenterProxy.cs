@@ -127,7 +127,6 @@ public class ScrollRectCenterProxy : MonoBehaviour, IEndDragHandler, IDragHandle
         {
             distance = Mathf.Abs(item.position.y - centerTransform.position.y);
         }
-        var targetScale = Mathf.Clamp(distance, 0, RatioScaleRange);// Range from 0 to RatioRange  
         var targetAlpha = Mathf.Clamp(distance, 0, RatioAlphaRange);
 
         // Alpha falls from 1 on the centre line to 0 at RatioAlphaRange. Example: content 1000
@@ -226,7 +225,7 @@ public class ScrollRectCenterProxy : MonoBehaviour, IEndDragHandler, IDragHandle
        }
    }
 
-   private int ResoultRecentItemIndex()
+   private int ResolveNearestItemIndex()
    {
        if (centerTransform == null)
        {
@@ -303,9 +302,9 @@ public class ScrollRectCenterProxy : MonoBehaviour, IEndDragHandler, IDragHandle
     /// </summary>
     private void OnUpdateItemCenter()
     {
-        if (indexCenter != ResoultRecentItemIndex())
+        if (indexCenter != ResolveNearestItemIndex())
         {
-            indexCenter = ResoultRecentItemIndex();
+            indexCenter = ResolveNearestItemIndex();
             if (onCenterItem != null)
             {
                 onCenterItem(indexCenter);
