@@ -60,7 +60,7 @@ public class Snowball : MonoBehaviour
     /// Countdown that lets the size logic run on every other frame; rotation still runs every
     /// frame.
     /// </summary>
-    float upt = 0;
+    float nextUpdate = 0;
     void Update()
     {
         if (gamePlayer.moveVector2 == Vector2.zero)
@@ -80,8 +80,8 @@ public class Snowball : MonoBehaviour
         // Rotation runs each frame and at a speed inversely proportional to size, so bigger balls
         // spin slower.
         transform.Rotate(Vector3.left * rollSpeed * -Time.deltaTime);
-        upt--;
-        if(upt>0)
+        nextUpdate--;
+        if(nextUpdate>0)
         return;
 
         if (!shadow.gameObject.activeSelf)
@@ -131,7 +131,7 @@ public class Snowball : MonoBehaviour
         
         sh.radius = size;
 
-        upt = 2;
+        nextUpdate = 2;
     }
 
     void OnTriggerEnter(Collider other)
