@@ -267,21 +267,6 @@ public class ScrollRectCenterProxy : MonoBehaviour, IEndDragHandler, IDragHandle
    }
 
     /// <summary>
-    /// 调整范围比例
-    /// </summary>
-    private float RatioScaleRange
-   {
-       get
-       {
-           if (scrollRect.vertical)
-           {
-               return (scrollRect.content.GetComponent<RectTransform>().sizeDelta.y / scrollRect.content.childCount) * impactScaleRang;
-           }
-           return (scrollRect.content.GetComponent<RectTransform>().sizeDelta.x / scrollRect.content.childCount) * impactScaleRang;
-       }
-   }
-
-    /// <summary>
     /// The average child extent along the scroll axis, multiplied by impactAlphaRang.
     /// </summary>
     private float RatioAlphaRange
